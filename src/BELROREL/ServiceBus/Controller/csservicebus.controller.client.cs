@@ -922,6 +922,7 @@ namespace BELROREL.ServiceBus.Controller {
                 base() {
             bool constructed = false;
             try {
+                Module1.BUSReceiverRelay_SetMessage(this.m_Relay, new _MessageDelegate(this.OnMessageRelay));
                 Module1.MyMessageReceiver_Alloc(this.m_Receiver, this.m_Relay);
                 constructed = true;
             }
@@ -1165,6 +1166,8 @@ namespace BELROREL.ServiceBus.Controller {
                 base() {
             bool constructed = false;
             try {
+                Module1.BUSReceiverRelay_SetMessage(this.m_Relay, new _MessageDelegate(this.OnMessageRelay));
+                Module1.BUSReceiverRelay_SetBLOB(this.m_Relay, new _BLOBDelegate(this.OnBLOBRelay));
                 Module1.MyBLOBReceiver_Alloc(this.m_Receiver, this.m_Relay);
                 constructed = true;
             }
