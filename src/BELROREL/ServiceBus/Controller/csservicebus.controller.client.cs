@@ -10,8 +10,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// the native side.
         /// </summary>
         public static int SetDefTimeOut(int msTimeOut) {
-            int returnValue = Module1.BUSClient_SetDefTimeOut(msTimeOut);
-            return returnValue;
+            return Module1.BUSClient_SetDefTimeOut(msTimeOut);
         }
         
         /// <summary>
@@ -68,29 +67,25 @@ namespace BELROREL.ServiceBus.Controller {
         
         public uint Command {
             get {
-                uint returnValue = this.m_Command;
-                return returnValue;
+                return this.m_Command;
             }
         }
         
         public string SourceID {
             get {
-                string returnValue = this.m_SourceID;
-                return returnValue;
+                return this.m_SourceID;
             }
         }
         
         public string TargetID {
             get {
-                string returnValue = this.m_TargetID;
-                return returnValue;
+                return this.m_TargetID;
             }
         }
         
         public string Message {
             get {
-                string returnValue = this.m_Message;
-                return returnValue;
+                return this.m_Message;
             }
         }
         
@@ -120,8 +115,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// </summary>
         public System.ValueType IntPtr {
             get {
-                System.ValueType returnValue = this.m_LegacyEventArgs;
-                return returnValue;
+                return this.m_LegacyEventArgs;
             }
         }
         
@@ -131,14 +125,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// SourceID : &lt;A&gt;, TargetID : &lt;B&gt; } ", with a trailing space.
         /// </summary>
         public override string ToString() {
-            unsafe {
-                string text = null;
-                string returnValue;
-                uint command = this.m_Command;
-                text = string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat("EventArgs_BUSMessage { Command : " + command.ToString(), ", "), "SourceID : <"), this.m_SourceID), ">, "), "TargetID : <"), this.m_TargetID), "> } ");
-                returnValue = text;
-                return returnValue;
-            }
+            return "EventArgs_BUSMessage { Command : " + this.m_Command.ToString() + ", SourceID : <" + this.m_SourceID + ">, TargetID : <" + this.m_TargetID + "> } ";
         }
     }
     
@@ -159,8 +146,7 @@ namespace BELROREL.ServiceBus.Controller {
         
         public byte[] BLOB {
             get {
-                byte[] returnValue = this.m_BLOB;
-                return returnValue;
+                return this.m_BLOB;
             }
         }
         
@@ -198,36 +184,31 @@ namespace BELROREL.ServiceBus.Controller {
         
         public uint Command {
             get {
-                uint returnValue = this.m_Command;
-                return returnValue;
+                return this.m_Command;
             }
         }
         
         public string SourceID {
             get {
-                string returnValue = this.m_SourceID;
-                return returnValue;
+                return this.m_SourceID;
             }
         }
         
         public string TargetID {
             get {
-                string returnValue = this.m_TargetID;
-                return returnValue;
+                return this.m_TargetID;
             }
         }
         
         public int ErrorCode {
             get {
-                int returnValue = this.m_ErrorCode;
-                return returnValue;
+                return this.m_ErrorCode;
             }
         }
         
         public string ErrorMessage {
             get {
-                string returnValue = this.m_ErrorMessage;
-                return returnValue;
+                return this.m_ErrorMessage;
             }
         }
         
@@ -238,16 +219,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// with no trailing space.
         /// </summary>
         public override string ToString() {
-            unsafe {
-                string text = null;
-                string returnValue;
-                uint command;
-                int errorCode = this.m_ErrorCode;
-                command = this.m_Command;
-                text = string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(string.Concat("EventArgs_BUSError { Command : " + command.ToString(), ", "), "SourceID : <"), this.m_SourceID), ">, "), "TargetID : <"), this.m_TargetID), ">, "), "ErrorCode : "), errorCode.ToString()), ", "), "Message : <"), this.m_ErrorMessage), "> }");
-                returnValue = text;
-                return returnValue;
-            }
+            return "EventArgs_BUSError { Command : " + this.m_Command.ToString() + ", SourceID : <" + this.m_SourceID + ">, TargetID : <" + this.m_TargetID + ">, ErrorCode : " + this.m_ErrorCode.ToString() + ", Message : <" + this.m_ErrorMessage + "> }";
         }
     }
     
@@ -305,8 +277,7 @@ namespace BELROREL.ServiceBus.Controller {
         public unsafe bool SetTcpNoDelay([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSet) {
             // The typed native pointer is cast to the shared Client base so that one native
             // routine serves every client kind. Returns the native success flag.
-            bool returnValue = Module1.Client_SetTcpNoDelay(((Client*)(this.m_Client)), bSet);
-            return returnValue;
+            return Module1.Client_SetTcpNoDelay(((Client*)(this.m_Client)), bSet);
         }
         
         /// <summary>
@@ -314,8 +285,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// owns it.
         /// </summary>
         protected internal unsafe void* GetClient() {
-            void* returnValue = ((void*)(this.m_Client));
-            return returnValue;
+            return this.m_Client;
         }
         
         /// <summary>
@@ -421,8 +391,7 @@ namespace BELROREL.ServiceBus.Controller {
         public unsafe bool SetTcpNoDelay([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSet) {
             // The BLOBClient pointer is cast to Client, which relies on the native type sharing
             // that base.
-            bool returnValue = Module1.Client_SetTcpNoDelay(((Client*)(this.m_Client)), bSet);
-            return returnValue;
+            return Module1.Client_SetTcpNoDelay(((Client*)(this.m_Client)), bSet);
         }
         
         protected void OnAppErrorRelay(EventArgs_BUSError arg) {
@@ -438,8 +407,7 @@ namespace BELROREL.ServiceBus.Controller {
         }
         
         protected internal unsafe void* GetClient() {
-            void* returnValue = ((void*)(this.m_Client));
-            return returnValue;
+            return this.m_Client;
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
@@ -529,13 +497,11 @@ namespace BELROREL.ServiceBus.Controller {
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool SetTcpNoDelay([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSet) {
-            bool returnValue = Module1.Client_SetTcpNoDelay(((Client*)(this.m_Client)), bSet);
-            return returnValue;
+            return Module1.Client_SetTcpNoDelay(((Client*)(this.m_Client)), bSet);
         }
 
         protected internal unsafe void* GetClient() {
-            void* returnValue = ((void*)(this.m_Client));
-            return returnValue;
+            return this.m_Client;
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
@@ -644,13 +610,11 @@ namespace BELROREL.ServiceBus.Controller {
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool SetTcpNoDelay([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSet) {
-            bool returnValue = Module1.Client_SetTcpNoDelay(((Client*)(this.m_Client)), bSet);
-            return returnValue;
+            return Module1.Client_SetTcpNoDelay(((Client*)(this.m_Client)), bSet);
         }
         
         protected internal unsafe void* GetClient() {
-            void* returnValue = ((void*)(this.m_Client));
-            return returnValue;
+            return this.m_Client;
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
@@ -777,27 +741,23 @@ namespace BELROREL.ServiceBus.Controller {
         public unsafe bool SetTcpNoDelay([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSet) {
             // Receivers use a different native routine from clients, and the pointer is cast to
             // the shared BaseReceiver.
-            bool returnValue = Module1.BaseReceiver_SetTcpNoDelay(((BaseReceiver*)(this.m_Receiver)), bSet);
-            return returnValue;
+            return Module1.BaseReceiver_SetTcpNoDelay(((BaseReceiver*)(this.m_Receiver)), bSet);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command, int msTimeOut) {
-            bool returnValue = Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
-            return returnValue;
+            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command) {
             // Uses the timeout read from MEVT_DEFAULT at the time of the call, so a later change
             // to that value affects later subscriptions.
-            bool returnValue = Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
         }
         
         protected internal unsafe void* GetReceiver() {
-            void* returnValue = ((void*)(this.m_Receiver));
-            return returnValue;
+            return this.m_Receiver;
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
@@ -984,26 +944,22 @@ namespace BELROREL.ServiceBus.Controller {
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool SetTcpNoDelay([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSet) {
-            bool returnValue = Module1.BaseReceiver_SetTcpNoDelay(((BaseReceiver*)(this.m_Receiver)), bSet);
-            return returnValue;
+            return Module1.BaseReceiver_SetTcpNoDelay(((BaseReceiver*)(this.m_Receiver)), bSet);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command, int msTimeOut) {
-            bool returnValue = Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
-            return returnValue;
+            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command) {
             // Same default-timeout behaviour as the text receiver.
-            bool returnValue = Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
         }
         
         protected internal unsafe void* GetReceiver() {
-            void* returnValue = ((void*)(this.m_Receiver));
-            return returnValue;
+            return this.m_Receiver;
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
@@ -1226,26 +1182,22 @@ namespace BELROREL.ServiceBus.Controller {
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool SetTcpNoDelay([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSet) {
-            bool returnValue = Module1.BaseReceiver_SetTcpNoDelay(((BaseReceiver*)(this.m_Receiver)), bSet);
-            return returnValue;
+            return Module1.BaseReceiver_SetTcpNoDelay(((BaseReceiver*)(this.m_Receiver)), bSet);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command, int msTimeOut) {
-            bool returnValue = Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
-            return returnValue;
+            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command) {
             // The default timeout is taken from MEVT_DEFAULT on each call.
-            bool returnValue = Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
         }
         
         protected internal unsafe void* GetReceiver() {
-            void* returnValue = ((void*)(this.m_Receiver));
-            return returnValue;
+            return this.m_Receiver;
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]

@@ -27,8 +27,7 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string GetConnectIPAddress() {
-            string returnValue = Module1.Client_GetConnectIPAddress(((Client*)(this.m_Client)));
-            return returnValue;
+            return Module1.Client_GetConnectIPAddress(((Client*)(this.m_Client)));
         }
 
         public unsafe void SetSourceID(string SourceID) {
@@ -36,57 +35,48 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string SetUniqueSourceID(string SourceID) {
-            string returnValue = Module1.Client_SetUniqueSourceID(((Client*)(this.m_Client)), SourceID);
-            return returnValue;
+            return Module1.Client_SetUniqueSourceID(((Client*)(this.m_Client)), SourceID);
         }
 
         public unsafe string GetSourceID() {
-            string returnValue = Module1.Client_GetSourceID(((Client*)(this.m_Client)));
-            return returnValue;
+            return Module1.Client_GetSourceID(((Client*)(this.m_Client)));
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool BUSSetting(uint COmmand, string Key, string Value) {
-            bool returnValue = Module1.Client_BUSSetting(((Client*)(this.m_Client)), COmmand, Key, Value);
-            return returnValue;
+            return Module1.Client_BUSSetting(((Client*)(this.m_Client)), COmmand, Key, Value);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsOnline(string TargetID) {
-            bool returnValue = Module1.Client_IsOnline(((Client*)(this.m_Client)), TargetID);
-            return returnValue;
+            return Module1.Client_IsOnline(((Client*)(this.m_Client)), TargetID);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message, ref string AckMessage, int msTimeOut) {
             byte[] AckBLOB = null;
-            bool returnValue = Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, null, ref AckMessage, ref AckBLOB, msTimeOut);
-            return returnValue;
+            return Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, null, ref AckMessage, ref AckBLOB, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool Send(string TargetID, uint Command, string Message, int msTimeOut) {
             string AckMessage = null;
-            bool returnValue = this.Send(TargetID, Command, Message, ref AckMessage, msTimeOut);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, ref AckMessage, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message, ref string AckMessage) {
-            bool returnValue = this.Send(TargetID, Command, Message, ref AckMessage, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, ref AckMessage, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message) {
-            bool returnValue = this.Send(TargetID, Command, Message, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Post(string TargetID, uint Command, string Message) {
-            bool returnValue = Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, null);
-            return returnValue;
+            return Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, null);
         }
 
         /// <summary>
@@ -94,8 +84,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// </summary>
         [return : MarshalAs(UnmanagedType.U1)]
         public bool Forward(string TargetID, uint Command, string Message) {
-            bool returnValue = this.Post(TargetID, Command, Message);
-            return returnValue;
+            return this.Post(TargetID, Command, Message);
         }
     }
 
@@ -125,8 +114,7 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string GetConnectIPAddress() {
-            string returnValue = Module1.Client_GetConnectIPAddress(((Client*)(this.m_Client)));
-            return returnValue;
+            return Module1.Client_GetConnectIPAddress(((Client*)(this.m_Client)));
         }
 
         public unsafe void SetSourceID(string SourceID) {
@@ -134,57 +122,48 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string SetUniqueSourceID(string SourceID) {
-            string returnValue = Module1.Client_SetUniqueSourceID(((Client*)(this.m_Client)), SourceID);
-            return returnValue;
+            return Module1.Client_SetUniqueSourceID(((Client*)(this.m_Client)), SourceID);
         }
 
         public unsafe string GetSourceID() {
-            string returnValue = Module1.Client_GetSourceID(((Client*)(this.m_Client)));
-            return returnValue;
+            return Module1.Client_GetSourceID(((Client*)(this.m_Client)));
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool BUSSetting(uint COmmand, string Key, string Value) {
-            bool returnValue = Module1.Client_BUSSetting(((Client*)(this.m_Client)), COmmand, Key, Value);
-            return returnValue;
+            return Module1.Client_BUSSetting(((Client*)(this.m_Client)), COmmand, Key, Value);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsOnline(string TargetID) {
-            bool returnValue = Module1.Client_IsOnline(((Client*)(this.m_Client)), TargetID);
-            return returnValue;
+            return Module1.Client_IsOnline(((Client*)(this.m_Client)), TargetID);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message, ref string AckMessage, int msTimeOut) {
             byte[] AckBLOB = null;
-            bool returnValue = Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, null, ref AckMessage, ref AckBLOB, msTimeOut);
-            return returnValue;
+            return Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, null, ref AckMessage, ref AckBLOB, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool Send(string TargetID, uint Command, string Message, int msTimeOut) {
             string AckMessage = null;
-            bool returnValue = this.Send(TargetID, Command, Message, ref AckMessage, msTimeOut);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, ref AckMessage, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message, ref string AckMessage) {
-            bool returnValue = this.Send(TargetID, Command, Message, ref AckMessage, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, ref AckMessage, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message) {
-            bool returnValue = this.Send(TargetID, Command, Message, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Post(string TargetID, uint Command, string Message) {
-            bool returnValue = Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, null);
-            return returnValue;
+            return Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, null);
         }
 
         /// <summary>
@@ -192,65 +171,55 @@ namespace BELROREL.ServiceBus.Controller {
         /// </summary>
         [return : MarshalAs(UnmanagedType.U1)]
         public bool Forward(string TargetID, uint Command, string Message) {
-            bool returnValue = this.Post(TargetID, Command, Message);
-            return returnValue;
+            return this.Post(TargetID, Command, Message);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB, ref string AckMessage, ref byte[] AckBLOB, int msTimeOut) {
-            bool returnValue = Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB, msTimeOut);
-            return returnValue;
+            return Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB, ref string AckMessage, ref byte[] AckBLOB) {
-            bool returnValue = this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB, ref string AckMessage) {
             byte[] AckBLOB = null;
-            bool returnValue = this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB, ref byte[] AckBLOB) {
             string AckMessage = null;
-            bool returnValue = this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB) {
             byte[] AckBLOB = null;
-            bool returnValue = this.SendBLOB(TargetID, Command, Message, BLOB, ref AckBLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, Message, BLOB, ref AckBLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, byte[] BLOB, ref byte[] AckBLOB) {
-            bool returnValue = this.SendBLOB(TargetID, Command, null, BLOB, ref AckBLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, null, BLOB, ref AckBLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, byte[] BLOB) {
-            bool returnValue = this.SendBLOB(TargetID, Command, null, BLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, null, BLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool PostBLOB(string TargetID, uint Command, string Message, byte[] BLOB) {
-            bool returnValue = Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, BLOB);
-            return returnValue;
+            return Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, BLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool PostBLOB(string TargetID, uint Command, byte[] BLOB) {
-            bool returnValue = this.PostBLOB(TargetID, Command, null, BLOB);
-            return returnValue;
+            return this.PostBLOB(TargetID, Command, null, BLOB);
         }
     }
 
@@ -285,8 +254,7 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string GetConnectIPAddress() {
-            string returnValue = Module1.Client_GetConnectIPAddress(((Client*)(this.m_Client)));
-            return returnValue;
+            return Module1.Client_GetConnectIPAddress(((Client*)(this.m_Client)));
         }
 
         public unsafe void SetSourceID(string SourceID) {
@@ -294,57 +262,48 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string SetUniqueSourceID(string SourceID) {
-            string returnValue = Module1.Client_SetUniqueSourceID(((Client*)(this.m_Client)), SourceID);
-            return returnValue;
+            return Module1.Client_SetUniqueSourceID(((Client*)(this.m_Client)), SourceID);
         }
 
         public unsafe string GetSourceID() {
-            string returnValue = Module1.Client_GetSourceID(((Client*)(this.m_Client)));
-            return returnValue;
+            return Module1.Client_GetSourceID(((Client*)(this.m_Client)));
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool BUSSetting(uint COmmand, string Key, string Value) {
-            bool returnValue = Module1.Client_BUSSetting(((Client*)(this.m_Client)), COmmand, Key, Value);
-            return returnValue;
+            return Module1.Client_BUSSetting(((Client*)(this.m_Client)), COmmand, Key, Value);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsOnline(string TargetID) {
-            bool returnValue = Module1.Client_IsOnline(((Client*)(this.m_Client)), TargetID);
-            return returnValue;
+            return Module1.Client_IsOnline(((Client*)(this.m_Client)), TargetID);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message, ref string AckMessage, int msTimeOut) {
             byte[] AckBLOB = null;
-            bool returnValue = Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, null, ref AckMessage, ref AckBLOB, msTimeOut);
-            return returnValue;
+            return Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, null, ref AckMessage, ref AckBLOB, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool Send(string TargetID, uint Command, string Message, int msTimeOut) {
             string AckMessage = null;
-            bool returnValue = this.Send(TargetID, Command, Message, ref AckMessage, msTimeOut);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, ref AckMessage, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message, ref string AckMessage) {
-            bool returnValue = this.Send(TargetID, Command, Message, ref AckMessage, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, ref AckMessage, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message) {
-            bool returnValue = this.Send(TargetID, Command, Message, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Post(string TargetID, uint Command, string Message) {
-            bool returnValue = Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, null);
-            return returnValue;
+            return Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, null);
         }
 
         /// <summary>
@@ -352,8 +311,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// </summary>
         [return : MarshalAs(UnmanagedType.U1)]
         public bool Forward(string TargetID, uint Command, string Message) {
-            bool returnValue = this.Post(TargetID, Command, Message);
-            return returnValue;
+            return this.Post(TargetID, Command, Message);
         }
     }
 
@@ -388,8 +346,7 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string GetConnectIPAddress() {
-            string returnValue = Module1.Client_GetConnectIPAddress(((Client*)(this.m_Client)));
-            return returnValue;
+            return Module1.Client_GetConnectIPAddress(((Client*)(this.m_Client)));
         }
 
         public unsafe void SetSourceID(string SourceID) {
@@ -397,57 +354,48 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string SetUniqueSourceID(string SourceID) {
-            string returnValue = Module1.Client_SetUniqueSourceID(((Client*)(this.m_Client)), SourceID);
-            return returnValue;
+            return Module1.Client_SetUniqueSourceID(((Client*)(this.m_Client)), SourceID);
         }
 
         public unsafe string GetSourceID() {
-            string returnValue = Module1.Client_GetSourceID(((Client*)(this.m_Client)));
-            return returnValue;
+            return Module1.Client_GetSourceID(((Client*)(this.m_Client)));
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool BUSSetting(uint COmmand, string Key, string Value) {
-            bool returnValue = Module1.Client_BUSSetting(((Client*)(this.m_Client)), COmmand, Key, Value);
-            return returnValue;
+            return Module1.Client_BUSSetting(((Client*)(this.m_Client)), COmmand, Key, Value);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsOnline(string TargetID) {
-            bool returnValue = Module1.Client_IsOnline(((Client*)(this.m_Client)), TargetID);
-            return returnValue;
+            return Module1.Client_IsOnline(((Client*)(this.m_Client)), TargetID);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message, ref string AckMessage, int msTimeOut) {
             byte[] AckBLOB = null;
-            bool returnValue = Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, null, ref AckMessage, ref AckBLOB, msTimeOut);
-            return returnValue;
+            return Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, null, ref AckMessage, ref AckBLOB, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool Send(string TargetID, uint Command, string Message, int msTimeOut) {
             string AckMessage = null;
-            bool returnValue = this.Send(TargetID, Command, Message, ref AckMessage, msTimeOut);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, ref AckMessage, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message, ref string AckMessage) {
-            bool returnValue = this.Send(TargetID, Command, Message, ref AckMessage, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, ref AckMessage, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Send(string TargetID, uint Command, string Message) {
-            bool returnValue = this.Send(TargetID, Command, Message, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.Send(TargetID, Command, Message, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool Post(string TargetID, uint Command, string Message) {
-            bool returnValue = Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, null);
-            return returnValue;
+            return Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, null);
         }
 
         /// <summary>
@@ -455,65 +403,55 @@ namespace BELROREL.ServiceBus.Controller {
         /// </summary>
         [return : MarshalAs(UnmanagedType.U1)]
         public bool Forward(string TargetID, uint Command, string Message) {
-            bool returnValue = this.Post(TargetID, Command, Message);
-            return returnValue;
+            return this.Post(TargetID, Command, Message);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB, ref string AckMessage, ref byte[] AckBLOB, int msTimeOut) {
-            bool returnValue = Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB, msTimeOut);
-            return returnValue;
+            return Module1.Client_Send(((Client*)(this.m_Client)), TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB, msTimeOut);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB, ref string AckMessage, ref byte[] AckBLOB) {
-            bool returnValue = this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB, *Module1.MEVT_DEFAULT);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB, *Module1.MEVT_DEFAULT);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB, ref string AckMessage) {
             byte[] AckBLOB = null;
-            bool returnValue = this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB, ref byte[] AckBLOB) {
             string AckMessage = null;
-            bool returnValue = this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, Message, BLOB, ref AckMessage, ref AckBLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, string Message, byte[] BLOB) {
             byte[] AckBLOB = null;
-            bool returnValue = this.SendBLOB(TargetID, Command, Message, BLOB, ref AckBLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, Message, BLOB, ref AckBLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, byte[] BLOB, ref byte[] AckBLOB) {
-            bool returnValue = this.SendBLOB(TargetID, Command, null, BLOB, ref AckBLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, null, BLOB, ref AckBLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool SendBLOB(string TargetID, uint Command, byte[] BLOB) {
-            bool returnValue = this.SendBLOB(TargetID, Command, null, BLOB);
-            return returnValue;
+            return this.SendBLOB(TargetID, Command, null, BLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool PostBLOB(string TargetID, uint Command, string Message, byte[] BLOB) {
-            bool returnValue = Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, BLOB);
-            return returnValue;
+            return Module1.Client_Post(((Client*)(this.m_Client)), TargetID, Command, Message, BLOB);
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public bool PostBLOB(string TargetID, uint Command, byte[] BLOB) {
-            bool returnValue = this.PostBLOB(TargetID, Command, null, BLOB);
-            return returnValue;
+            return this.PostBLOB(TargetID, Command, null, BLOB);
         }
     }
 
@@ -544,8 +482,7 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string GetConnectIPAddress() {
-            string returnValue = Module1.BaseReceiver_GetConnectIPAddress(((BaseReceiver*)(this.m_Receiver)));
-            return returnValue;
+            return Module1.BaseReceiver_GetConnectIPAddress(((BaseReceiver*)(this.m_Receiver)));
         }
 
         public unsafe void SetSourceID(string SourceID) {
@@ -553,19 +490,16 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string SetUniqueSourceID(string SourceID) {
-            string returnValue = Module1.BaseReceiver_SetUniqueSourceID(((BaseReceiver*)(this.m_Receiver)), SourceID);
-            return returnValue;
+            return Module1.BaseReceiver_SetUniqueSourceID(((BaseReceiver*)(this.m_Receiver)), SourceID);
         }
 
         public unsafe string GetSourceID() {
-            string returnValue = Module1.BaseReceiver_GetSourceID(((BaseReceiver*)(this.m_Receiver)));
-            return returnValue;
+            return Module1.BaseReceiver_GetSourceID(((BaseReceiver*)(this.m_Receiver)));
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool BUSSetting(uint COmmand, string Key, string Value) {
-            bool returnValue = Module1.BaseReceiver_BUSSetting(((BaseReceiver*)(this.m_Receiver)), COmmand, Key, Value);
-            return returnValue;
+            return Module1.BaseReceiver_BUSSetting(((BaseReceiver*)(this.m_Receiver)), COmmand, Key, Value);
         }
 
         /// <summary>
@@ -608,8 +542,7 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string GetConnectIPAddress() {
-            string returnValue = Module1.BaseReceiver_GetConnectIPAddress(((BaseReceiver*)(this.m_Receiver)));
-            return returnValue;
+            return Module1.BaseReceiver_GetConnectIPAddress(((BaseReceiver*)(this.m_Receiver)));
         }
 
         public unsafe void SetSourceID(string SourceID) {
@@ -617,19 +550,16 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string SetUniqueSourceID(string SourceID) {
-            string returnValue = Module1.BaseReceiver_SetUniqueSourceID(((BaseReceiver*)(this.m_Receiver)), SourceID);
-            return returnValue;
+            return Module1.BaseReceiver_SetUniqueSourceID(((BaseReceiver*)(this.m_Receiver)), SourceID);
         }
 
         public unsafe string GetSourceID() {
-            string returnValue = Module1.BaseReceiver_GetSourceID(((BaseReceiver*)(this.m_Receiver)));
-            return returnValue;
+            return Module1.BaseReceiver_GetSourceID(((BaseReceiver*)(this.m_Receiver)));
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool BUSSetting(uint COmmand, string Key, string Value) {
-            bool returnValue = Module1.BaseReceiver_BUSSetting(((BaseReceiver*)(this.m_Receiver)), COmmand, Key, Value);
-            return returnValue;
+            return Module1.BaseReceiver_BUSSetting(((BaseReceiver*)(this.m_Receiver)), COmmand, Key, Value);
         }
 
         /// <summary>
@@ -673,8 +603,7 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string GetConnectIPAddress() {
-            string returnValue = Module1.BaseReceiver_GetConnectIPAddress(((BaseReceiver*)(this.m_Receiver)));
-            return returnValue;
+            return Module1.BaseReceiver_GetConnectIPAddress(((BaseReceiver*)(this.m_Receiver)));
         }
 
         public unsafe void SetSourceID(string SourceID) {
@@ -682,19 +611,16 @@ namespace BELROREL.ServiceBus.Controller {
         }
 
         public unsafe string SetUniqueSourceID(string SourceID) {
-            string returnValue = Module1.BaseReceiver_SetUniqueSourceID(((BaseReceiver*)(this.m_Receiver)), SourceID);
-            return returnValue;
+            return Module1.BaseReceiver_SetUniqueSourceID(((BaseReceiver*)(this.m_Receiver)), SourceID);
         }
 
         public unsafe string GetSourceID() {
-            string returnValue = Module1.BaseReceiver_GetSourceID(((BaseReceiver*)(this.m_Receiver)));
-            return returnValue;
+            return Module1.BaseReceiver_GetSourceID(((BaseReceiver*)(this.m_Receiver)));
         }
 
         [return : MarshalAs(UnmanagedType.U1)]
         public unsafe bool BUSSetting(uint COmmand, string Key, string Value) {
-            bool returnValue = Module1.BaseReceiver_BUSSetting(((BaseReceiver*)(this.m_Receiver)), COmmand, Key, Value);
-            return returnValue;
+            return Module1.BaseReceiver_BUSSetting(((BaseReceiver*)(this.m_Receiver)), COmmand, Key, Value);
         }
 
         /// <summary>
