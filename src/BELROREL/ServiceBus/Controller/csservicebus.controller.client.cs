@@ -269,8 +269,8 @@ namespace BELROREL.ServiceBus.Controller {
         
         protected internal unsafe BUSClientRelay* m_Relay;
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -295,10 +295,10 @@ namespace BELROREL.ServiceBus.Controller {
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
-                this.Alloc();
+                this.Destroy();
             }
             else {
-                this.Init();
+                this.Release();
             }
         }
         
@@ -344,18 +344,18 @@ namespace BELROREL.ServiceBus.Controller {
                 base() {
         }
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
-        private void Init() {
+        private void Release() {
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected override void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 try {
-                    this.Alloc();
+                    this.Destroy();
                 }
                 finally {
                     base.Dispose(true);
@@ -363,7 +363,7 @@ namespace BELROREL.ServiceBus.Controller {
             }
             else {
                 try {
-                    this.Init();
+                    this.Release();
                 }
                 finally {
                     base.Dispose(false);
@@ -383,8 +383,8 @@ namespace BELROREL.ServiceBus.Controller {
         
         protected internal unsafe BUSClientRelay* m_Relay;
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -413,10 +413,10 @@ namespace BELROREL.ServiceBus.Controller {
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
-                this.Alloc();
+                this.Destroy();
             }
             else {
-                this.Init();
+                this.Release();
             }
         }
         
@@ -452,18 +452,18 @@ namespace BELROREL.ServiceBus.Controller {
                 base() {
         }
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
-        private void Init() {
+        private void Release() {
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected override void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 try {
-                    this.Alloc();
+                    this.Destroy();
                 }
                 finally {
                     base.Dispose(true);
@@ -471,7 +471,7 @@ namespace BELROREL.ServiceBus.Controller {
             }
             else {
                 try {
-                    this.Init();
+                    this.Release();
                 }
                 finally {
                     base.Dispose(false);
@@ -491,8 +491,8 @@ namespace BELROREL.ServiceBus.Controller {
         
         protected internal unsafe BUSClientRelay* m_Relay;
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -507,10 +507,10 @@ namespace BELROREL.ServiceBus.Controller {
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
-                this.Alloc();
+                this.Destroy();
             }
             else {
-                this.Init();
+                this.Release();
             }
         }
         
@@ -561,11 +561,11 @@ namespace BELROREL.ServiceBus.Controller {
                 base(CmdPort) {
         }
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
-        private void Init() {
+        private void Release() {
         }
         
         /// <summary>
@@ -576,7 +576,7 @@ namespace BELROREL.ServiceBus.Controller {
         protected override void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 try {
-                    this.Alloc();
+                    this.Destroy();
                 }
                 finally {
                     base.Dispose(true);
@@ -584,7 +584,7 @@ namespace BELROREL.ServiceBus.Controller {
             }
             else {
                 try {
-                    this.Init();
+                    this.Release();
                 }
                 finally {
                     base.Dispose(false);
@@ -604,8 +604,8 @@ namespace BELROREL.ServiceBus.Controller {
         
         protected internal unsafe BUSClientRelay* m_Relay;
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -620,10 +620,10 @@ namespace BELROREL.ServiceBus.Controller {
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
-                this.Alloc();
+                this.Destroy();
             }
             else {
-                this.Init();
+                this.Release();
             }
         }
         
@@ -685,18 +685,18 @@ namespace BELROREL.ServiceBus.Controller {
                 base(CmdPort) {
         }
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
-        private void Init() {
+        private void Release() {
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected override void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 try {
-                    this.Alloc();
+                    this.Destroy();
                 }
                 finally {
                     base.Dispose(true);
@@ -704,7 +704,7 @@ namespace BELROREL.ServiceBus.Controller {
             }
             else {
                 try {
-                    this.Init();
+                    this.Release();
                 }
                 finally {
                     base.Dispose(false);
@@ -733,8 +733,8 @@ namespace BELROREL.ServiceBus.Controller {
         
         protected internal unsafe BUSReceiverRelay* m_Relay;
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -763,10 +763,10 @@ namespace BELROREL.ServiceBus.Controller {
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
-                this.Alloc();
+                this.Destroy();
             }
             else {
-                this.Init();
+                this.Release();
             }
         }
         
@@ -893,18 +893,18 @@ namespace BELROREL.ServiceBus.Controller {
             }
         }
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
-        private void Init() {
+        private void Release() {
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected override void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 try {
-                    this.Alloc();
+                    this.Destroy();
                 }
                 finally {
                     base.Dispose(true);
@@ -912,7 +912,7 @@ namespace BELROREL.ServiceBus.Controller {
             }
             else {
                 try {
-                    this.Init();
+                    this.Release();
                 }
                 finally {
                     base.Dispose(false);
@@ -938,8 +938,8 @@ namespace BELROREL.ServiceBus.Controller {
         
         protected internal unsafe BUSReceiverRelay* m_Relay;
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -965,10 +965,10 @@ namespace BELROREL.ServiceBus.Controller {
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
-                this.Alloc();
+                this.Destroy();
             }
             else {
-                this.Init();
+                this.Release();
             }
         }
         
@@ -1134,15 +1134,15 @@ namespace BELROREL.ServiceBus.Controller {
             }
         }
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected override void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 try {
-                    this.Alloc();
+                    this.Destroy();
                 }
                 finally {
                     base.Dispose(true);
@@ -1150,7 +1150,7 @@ namespace BELROREL.ServiceBus.Controller {
             }
             else {
                 try {
-                    this.Init();
+                    this.Release();
                 }
                 finally {
                     base.Dispose(false);
@@ -1176,8 +1176,8 @@ namespace BELROREL.ServiceBus.Controller {
         
         protected internal unsafe BUSReceiverRelay* m_Relay;
         
-        private void Alloc() {
-            this.Init();
+        private void Destroy() {
+            this.Release();
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -1203,10 +1203,10 @@ namespace BELROREL.ServiceBus.Controller {
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
             if (disposing) {
-                this.Alloc();
+                this.Destroy();
             }
             else {
-                this.Init();
+                this.Release();
             }
         }
         

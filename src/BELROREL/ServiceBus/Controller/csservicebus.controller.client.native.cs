@@ -15,7 +15,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// The release step that Dispose runs: closes the link (no more reconnects) and frees both
         /// cells. Harmless when run twice.
         /// </summary>
-        private unsafe void Init() {
+        private unsafe void Release() {
             Module1.Client_Release(((Client*)(this.m_Client)));
             Module1.BUSClientRelay_Release(this.m_Relay);
             this.m_Client = null;
@@ -102,7 +102,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// The release step that Dispose runs: closes the link (no more reconnects) and frees both
         /// cells. Harmless when run twice.
         /// </summary>
-        private unsafe void Init() {
+        private unsafe void Release() {
             Module1.Client_Release(((Client*)(this.m_Client)));
             Module1.BUSClientRelay_Release(this.m_Relay);
             this.m_Client = null;
@@ -242,7 +242,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// The release step that Dispose runs: closes the link (no more reconnects) and frees both
         /// cells. Harmless when run twice.
         /// </summary>
-        private unsafe void Init() {
+        private unsafe void Release() {
             Module1.Client_Release(((Client*)(this.m_Client)));
             Module1.BUSClientRelay_Release(this.m_Relay);
             this.m_Client = null;
@@ -334,7 +334,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// The release step that Dispose runs: closes the link (no more reconnects) and frees both
         /// cells. Harmless when run twice.
         /// </summary>
-        private unsafe void Init() {
+        private unsafe void Release() {
             Module1.Client_Release(((Client*)(this.m_Client)));
             Module1.BUSClientRelay_Release(this.m_Relay);
             this.m_Client = null;
@@ -470,7 +470,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// The release step that Dispose runs: closes the link (no more reconnects) and frees both
         /// cells. Harmless when run twice.
         /// </summary>
-        private unsafe void Init() {
+        private unsafe void Release() {
             Module1.BaseReceiver_Release(((BaseReceiver*)(this.m_Receiver)));
             Module1.BUSReceiverRelay_Release(this.m_Relay);
             this.m_Receiver = null;
@@ -530,7 +530,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// The release step that Dispose runs: closes the link (no more reconnects) and frees both
         /// cells. Harmless when run twice.
         /// </summary>
-        private unsafe void Init() {
+        private unsafe void Release() {
             Module1.BaseReceiver_Release(((BaseReceiver*)(this.m_Receiver)));
             Module1.BUSReceiverRelay_Release(this.m_Relay);
             this.m_Receiver = null;
@@ -591,7 +591,7 @@ namespace BELROREL.ServiceBus.Controller {
         /// The release step that Dispose runs: closes the link (no more reconnects) and frees both
         /// cells. Harmless when run twice.
         /// </summary>
-        private unsafe void Init() {
+        private unsafe void Release() {
             Module1.BaseReceiver_Release(((BaseReceiver*)(this.m_Receiver)));
             Module1.BUSReceiverRelay_Release(this.m_Relay);
             this.m_Receiver = null;
@@ -638,7 +638,7 @@ namespace BELROREL.ServiceBus.Controller {
 
     public partial class BUSBLOBReceiver {
 
-        private void Init() {
+        private void Release() {
         }
     }
 }
