@@ -253,7 +253,7 @@ internal static unsafe class Module1
 
     internal static bool BaseReceiver_BUSSetting(BaseReceiver* receiver, uint command, string key, string value) => Link(receiver).BUSSetting(command, key, value);
 
-    internal static bool BaseReceiver_Subscribe_0(BaseReceiver* receiver, uint command, int msTimeOut) => Link(receiver).Subscribe(command, msTimeOut);
+    internal static bool BaseReceiver_Subscribe(BaseReceiver* receiver, uint command, int msTimeOut) => Link(receiver).Subscribe(command, msTimeOut);
 
     internal static void BaseReceiver_StartWait(BaseReceiver* receiver) => Link(receiver).StartWait();
 

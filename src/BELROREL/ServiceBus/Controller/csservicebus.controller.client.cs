@@ -746,14 +746,14 @@ namespace BELROREL.ServiceBus.Controller {
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command, int msTimeOut) {
-            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
+            return Module1.BaseReceiver_Subscribe(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command) {
             // Uses the timeout read from MEVT_DEFAULT at the time of the call, so a later change
             // to that value affects later subscriptions.
-            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
+            return Module1.BaseReceiver_Subscribe(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
         }
         
         protected internal unsafe void* GetReceiver() {
@@ -949,13 +949,13 @@ namespace BELROREL.ServiceBus.Controller {
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command, int msTimeOut) {
-            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
+            return Module1.BaseReceiver_Subscribe(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command) {
             // Same default-timeout behaviour as the text receiver.
-            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
+            return Module1.BaseReceiver_Subscribe(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
         }
         
         protected internal unsafe void* GetReceiver() {
@@ -1187,13 +1187,13 @@ namespace BELROREL.ServiceBus.Controller {
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command, int msTimeOut) {
-            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
+            return Module1.BaseReceiver_Subscribe(((BaseReceiver*)(this.m_Receiver)), Command, msTimeOut);
         }
         
         [return : System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
         public unsafe bool Subscribe(uint Command) {
             // The default timeout is taken from MEVT_DEFAULT on each call.
-            return Module1.BaseReceiver_Subscribe_0(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
+            return Module1.BaseReceiver_Subscribe(((BaseReceiver*)(this.m_Receiver)), Command, *Module1.MEVT_DEFAULT);
         }
         
         protected internal unsafe void* GetReceiver() {
